@@ -1,0 +1,30 @@
+using System;
+using Intel.GALDETRO.Services.Jtag;
+using TTK3_CsApi;
+using Xunit;
+
+namespace Jtag.Tests
+{
+    public class Ttk3Tests
+    {
+        [Fact]
+        public void OpenInterfaceTtk3_shifts_through_the_probe_until_closed()
+        {
+            Intel.GALDETRO.Services.Jtag.IJtagInterface device = JtagInterfaceFactory.OpenInterfaceTtk3();
+            uint returned = 0;
+            long pulses = JtagInterfaceControl.AttachedProbe.Chip.ClockPulses;
+
+            Assert.Equal(JtagInterfaceType.TTK3, device.GetInterfaceType());
+            device.JtagWrite(false, new byte[] { 0x5A }, 8, 0);
+            Assert.Equal(new byte[] { 0x5A }, device.JtagRead(false, 8, ref returned, 0));
+            Assert.Equal(1u, returned);
+            Assert.Equal(new byte[] { 0x5A }, device.JtagWriteRead(false, new byte[] { 0x3C }, 8, ref returned, 0));
+            Assert.Equal(new byte[] { 0x3C }, device.JtagRead(false, 8, ref returned, 0));
+            device.JtagRunTest(10);
+            Assert.Equal(pulses + 10, JtagInterfaceControl.AttachedProbe.Chip.ClockPulses);
+
+            device.Close();
+            Assert.Throws<InvalidOperationException>(() => device.JtagRead(false, 8, ref returned, 0));
+        }
+    }
+}
