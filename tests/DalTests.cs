@@ -1,3 +1,4 @@
+using System;
 using Intel.GALDETRO.Services.Jtag;
 using Xunit;
 
@@ -13,6 +14,12 @@ namespace Jtag.Tests
             device.Open();
             JtagInterfaceFactory.CloseInterface(device);
             JtagInterfaceFactory.CloseInterface(null);
+        }
+
+        [Fact]
+        public void DalDevice_members_other_than_Open_and_Close_are_not_implemented()
+        {
+            Assert.Throws<NotImplementedException>(() => new DalDevice().GetInterfaceType());
         }
     }
 }

@@ -84,7 +84,7 @@ namespace Jtag.Tests
         }
 
         [Fact]
-        public void TdoShift_left_shifts_every_later_read()
+        public void TdoShift_left_or_right_shifts_every_later_read()
         {
             Attach("mc0001A", "A");
             IJtagInterface device = JtagInterfaceFactory.OpenInterfaceFtdi(0);
@@ -98,6 +98,74 @@ namespace Jtag.Tests
             device.GetShiftDetails(out TDO_SHIFT_MODE mode, out uint bits);
             Assert.Equal(TDO_SHIFT_MODE.LEFT, mode);
             Assert.Equal(4u, bits);
+
+            device.JtagWrite(false, new byte[] { 0xF0, 0x01 }, 16, 0);
+            device.TdoShift(TDO_SHIFT_MODE.RIGHT, 4);
+            Assert.Equal(new byte[] { 0x1F, 0x00 }, device.JtagRead(false, 16, ref returned, 0));
+        }
+
+        [Fact]
+        public void Open_by_serial_reports_no_devices_and_no_card_and_ignores_case()
+        {
+            Assert.Equal("Cannot find connected FTDI devices", Assert.Throws<Exception>(() => JtagInterfaceFactory.OpenInterfaceFtdi()).Message);
+
+            Attach("FT0001A", "A");
+            Assert.Equal("Canot find connected MCU card!", Assert.Throws<Exception>(() => JtagInterfaceFactory.OpenInterfaceFtdi()).Message);
+
+            SimulatedFtdiChannel card = Attach("MC0002B", "B");
+            IntPtr handle = HandleOf(JtagInterfaceFactory.OpenInterfaceFtdi());
+            Assert.Equal(card.Handle, handle);
+        }
+
+        [Fact]
+        public void Open_by_number_reports_a_number_past_the_hi_speed_channels_and_details_before_Open()
+        {
+            Assert.Throws<Exception>(() => new FtdiDevice(0).GetDeviceDetails());
+
+            Attach("FT0001A", "A");
+            Attach("FT0001B", "B");
+            Exception e = Assert.Throws<Exception>(() => JtagInterfaceFactory.OpenInterfaceFtdi(2));
+            Assert.Equal("Incorrect device number it should be < 2 ", e.Message);
+        }
+
+        [Fact]
+        public void Low_speed_FT2232C_channels_are_opened_by_number()
+        {
+            Attach("FTC1A", "A", FTDI_DEVICE_TYPE.TYPE_FT2232C);
+            SimulatedFtdiChannel channelB = Attach("FTC1B", "B", FTDI_DEVICE_TYPE.TYPE_FT2232C);
+
+            FtdiDeviceInfo info = (FtdiDeviceInfo)JtagInterfaceFactory.OpenInterfaceFtdi(1).GetDeviceDetails();
+
+            Assert.Equal(FTDI_DEVICE_TYPE.TYPE_FT2232C, info.DeviceType);
+            Assert.Equal(channelB.Handle, info.FtHandle);
+        }
+
+        [Fact]
+        public void Channel_B_constructor_opens_channel_B()
+        {
+            Attach("FT0001A", "A");
+            SimulatedFtdiChannel channelB = Attach("FT0001B", "B");
+            FtdiDevice device = new FtdiDevice(FTDI_CHANNEL.CHANNEL_B);
+
+            device.Open();
+
+            Assert.Equal(channelB.Handle, HandleOf(device));
+            Assert.Equal(FTDI_DEVICE_TYPE.TYPE_FT2232H, ((FtdiDeviceInfo)device.GetDeviceDetails()).DeviceType);
+        }
+
+        [Fact]
+        public void A_write_of_more_than_64K_bytes_reaches_the_chip_whole()
+        {
+            Attach("mc0001A", "A");
+            IJtagInterface device = JtagInterfaceFactory.OpenInterfaceFtdi(0);
+            byte[] data = new byte[65537];
+            new Random(7).NextBytes(data);
+            data[65536] &= 0x0F;
+            uint returned = 0;
+
+            device.JtagWrite(false, data, 65536 * 8 + 4, 0);
+
+            Assert.Equal(data, device.JtagRead(false, 65536 * 8 + 4, ref returned, 0));
         }
     }
 }

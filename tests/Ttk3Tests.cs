@@ -26,5 +26,16 @@ namespace Jtag.Tests
             device.Close();
             Assert.Throws<InvalidOperationException>(() => device.JtagRead(false, 8, ref returned, 0));
         }
+
+        [Fact]
+        public void An_unopened_device_asks_for_Open_and_missing_operations_are_not_supported()
+        {
+            TTK3Device device = new TTK3Device();
+            uint returned = 0;
+
+            Exception e = Assert.Throws<Exception>(() => device.JtagRead(false, 8, ref returned, 0));
+            Assert.Equal("Call 'Open' function prior to 'JtagRead' in IJtagInterface", e.Message);
+            Assert.Throws<NotSupportedException>(() => device.TdoShift(TDO_SHIFT_MODE.LEFT, 1));
+        }
     }
 }
