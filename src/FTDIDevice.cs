@@ -156,13 +156,13 @@ namespace Intel.GALDETRO.Services.Jtag
         public void Open()
         {
             FTDI.FT_DEVICE_INFO_NODE[] ftdiDeviceList = null;
-            ftdiInfo = new FtdiDeviceInfo();
             uint ftdiNumDevs = 0;
             try
             {
                 // exit if already opened
                 if (ftHandle != IntPtr.Zero)
                     return;
+                ftdiInfo = new FtdiDeviceInfo();
 
                 // Open by channel or device number
                 if (devNumber == -1)
@@ -220,6 +220,7 @@ namespace Intel.GALDETRO.Services.Jtag
                     // Init device and set interface to JTAG
                     if (JtagWrapper.JTAG_InitDevice(ftHandle, 2) != 0)
                     {
+                        Close();
                         throw new Exception("Can not Init FTDI device!");
                     }
                     ftdiInfo.FtHandle = ftHandle;
@@ -245,6 +246,7 @@ namespace Intel.GALDETRO.Services.Jtag
                     if (ftStatus == 0 && numHiSpeedDevices > 0)
                     {
                         // Loop to find the HiSpeed device and channel 
+                        hiSpeedDeviceIndex = uint.MaxValue;
                         do
                         {
                             // Find the proper index like openning device by channel
@@ -264,14 +266,13 @@ namespace Intel.GALDETRO.Services.Jtag
                                 hiSpeedChannel = hiSpeedChannel.Substring(0, hiSpeedChannel.IndexOf('\0'));
                             }
                         }
-                        // The loop stops on a failed call, when the index reaches the count, when
-                        // the channel letter matches ftdiChannel, or when the index equals
-                        // devNumber. Whatever name and channel were read last are then opened.
+                        // The loop stops on a failed call, when the index reaches the count, or
+                        // when the index equals devNumber. Whatever name and channel were read
+                        // last are then opened.
                         while ((ftStatus == 0) &&
                             ((hiSpeedDeviceIndex < numHiSpeedDevices) &&
                              ((hiSpeedChannel != null) &&
-                              ((hiSpeedChannel.Trim().ToLower() != ftdiChannel.Trim().ToLower()) &&
-                               (hiSpeedDeviceIndex != devNumber)))));
+                              (hiSpeedDeviceIndex != devNumber))));
 
                         // Convert Byte[] to String
                         hiSpeedDeviceName = Encoding.ASCII.GetString(byteHiSpeedDeviceName);
@@ -313,6 +314,7 @@ namespace Intel.GALDETRO.Services.Jtag
                         // Intilize FTDI device
                         if (JtagWrapper.JTAG_InitDevice(ftHandle, 2) != 0)
                         {
+                            Close();
                             throw new Exception("Can not Init FTDI device!");
                         }
                         ftdiInfo.FtHandle = ftHandle;
@@ -340,13 +342,13 @@ namespace Intel.GALDETRO.Services.Jtag
         }
 
         /// <summary>
-        /// The handle is not reset to zero here, so a later Open on the same object returns without
-        /// reopening.
+        /// The handle is reset to zero here, so a later Open on the same object opens the device again.
         /// </summary>
         public void Close()
         {
             // Close connection to FTDI device
             if (ftHandle != IntPtr.Zero) JtagWrapper.JTAG_Close(ftHandle);
+            ftHandle = IntPtr.Zero;
         }
 
         /// <summary>
@@ -440,7 +442,7 @@ namespace Intel.GALDETRO.Services.Jtag
                     }
                     // Rounds the remaining bits up to whole bytes. For example, 13 bits gives 2
                     // bytes.
-                    if (nuberOfBitsToWrite > 2)
+                    if (nuberOfBitsToWrite > 0)
                     {
                         if (nuberOfBitsToWrite % 8 == 0)
                         {

@@ -18,11 +18,12 @@ namespace Intel.GALDETRO.Services.Jtag
 
         public void Close()
         {
-            // Close before Open is a no-op. The field is not cleared afterwards, so later calls
-            // still reach the closed library interface rather than the "call Open" error.
+            // Close before Open is a no-op. The field is cleared afterwards, so later calls
+            // get the "call Open" error.
             if (JtagInterface != null)
             {
                 JtagInterfaceControl.CloseInterface(JtagInterface);
+                JtagInterface = null;
             }
         }
 

@@ -53,18 +53,22 @@ namespace Jtag.Tests
         {
             Attach("FT4A", "A", FTDI_DEVICE_TYPE.TYPE_FT4232H);
             SimulatedFtdiChannel channelB = Attach("FT4B", "B", FTDI_DEVICE_TYPE.TYPE_FT4232H);
+            SimulatedFtdiChannel secondA = Attach("FT2A", "A");
 
             FtdiDeviceInfo info = (FtdiDeviceInfo)JtagInterfaceFactory.OpenInterfaceFtdi(1).GetDeviceDetails();
 
             Assert.Equal(FTDI_DEVICE_TYPE.TYPE_FT4232H, info.DeviceType);
             Assert.Equal(channelB.Handle, info.FtHandle);
             Assert.Equal(16, channelB.LatencyTimer);
+            IntPtr handle = HandleOf(JtagInterfaceFactory.OpenInterfaceFtdi(2));
+            Assert.Equal(secondA.Handle, handle);
         }
 
         [Fact]
-        public void Shifts_go_to_the_chosen_register_and_Close_invalidates_the_handle()
+        public void Shifts_go_to_the_chosen_register_and_Close_then_Open_opens_it_again()
         {
             SimulatedFtdiChannel channel = Attach("mc0001A", "A");
+            Attach("mc0001B", "B");
             IJtagInterface device = JtagInterfaceFactory.OpenInterfaceFtdi(0);
             uint returned = 0;
 
@@ -79,8 +83,11 @@ namespace Jtag.Tests
             Assert.Equal(100, channel.Chip.ClockPulses);
 
             JtagInterfaceFactory.CloseInterface(device);
-            Exception e = Assert.Throws<Exception>(() => device.JtagRead(false, 16, ref returned, 0));
-            Assert.Equal("JtagRead write Error!", e.Message);
+            Assert.Equal(IntPtr.Zero, channel.Handle);
+            device.Open();
+            Assert.NotEqual(IntPtr.Zero, channel.Handle);
+            Assert.Equal(channel.Handle, HandleOf(device));
+            Assert.Equal(new byte[] { 0x11, 0x22 }, device.JtagRead(false, 16, ref returned, 0));
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace Jtag.Tests
             Assert.Equal(pulses + 10, JtagInterfaceControl.AttachedProbe.Chip.ClockPulses);
 
             device.Close();
-            Assert.Throws<InvalidOperationException>(() => device.JtagRead(false, 8, ref returned, 0));
+            Assert.Equal("Call 'Open' function prior to 'JtagRead' in IJtagInterface", Assert.Throws<Exception>(() => device.JtagRead(false, 8, ref returned, 0)).Message);
         }
 
         [Fact]
