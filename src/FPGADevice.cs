@@ -177,7 +177,7 @@ namespace Intel.GALDETRO.Services.Jtag
                         }
                         break;
                     case MEMORY_TYPE.POST_CODE_MEMORY:
-                        hif.HIFwriteUint((ulong)Jdrive_control, 0);
+                        hif.HIFwriteUint(Jdrive_control, 0);
                         break;
                     default:
                         break;
@@ -233,16 +233,16 @@ namespace Intel.GALDETRO.Services.Jtag
                         hif.HTwriteUint(baseAddress + Jdrive_control, cable_enable);
                         break;
                     case MEMORY_TYPE.POST_CODE_MEMORY:
-                        hif.HIFwriteBuffer((ulong)Jdrive_TDI_memory, wrTdiBuffer, tdiStartIndex, tdiSizeInBytes);
-                        hif.HIFwriteBuffer((ulong)Jdrive_TMS_memory, wrTmsBuffer, tmsStartIndex, tmsSizeInBytes);
+                        hif.HIFwriteBuffer(Jdrive_TDI_memory, wrTdiBuffer, tdiStartIndex, tdiSizeInBytes);
+                        hif.HIFwriteBuffer(Jdrive_TMS_memory, wrTmsBuffer, tmsStartIndex, tmsSizeInBytes);
 
                         // Write Control Register, this will set off the transaction
-                        hif.HIFwriteUint((ulong)Jdrive_control, dataControll);
+                        hif.HIFwriteUint(Jdrive_control, dataControll);
 
                         // Wait for Completion (Polling)
                         WaitForReady();
                         // Close down Jdrive
-                        hif.HIFwriteUint((ulong)Jdrive_control, cable_enable);
+                        hif.HIFwriteUint(Jdrive_control, cable_enable);
                         break;
                 }
             }
@@ -272,13 +272,13 @@ namespace Intel.GALDETRO.Services.Jtag
                             ctrlReg = hif.HTreadUint(this.baseAddress + Jdrive_status);
                             break;
                         case MEMORY_TYPE.POST_CODE_MEMORY:
-                            ctrlReg = hif.HIFreadUint((ulong)Jdrive_status);
+                            ctrlReg = hif.HIFreadUint(Jdrive_status);
                             break;
                         default:
                             break;
                     }
                     // Waiting for the strobe to be de-asserted (bit=0)
-                    if ((ctrlReg & (uint)0x1) == 0)
+                    if ((ctrlReg & 0x1) == 0)
                     {
                         return; // on success
                     }
@@ -308,7 +308,7 @@ namespace Intel.GALDETRO.Services.Jtag
                         rdBuffer = hif.HTreadBuffer(baseAddress + Jdrive_TDO_memory, tdoSizeInBytes);
                         break;
                     case MEMORY_TYPE.POST_CODE_MEMORY:
-                        rdBuffer = hif.HIFreadBuffer((ulong)Jdrive_TDO_memory, tdoSizeInBytes);
+                        rdBuffer = hif.HIFreadBuffer(Jdrive_TDO_memory, tdoSizeInBytes);
                         break;
                     default:
                         break;
