@@ -102,7 +102,7 @@ namespace Intel.GALDETRO.Services.Jtag
             // Each call replaces the held interface without closing the previous one, so call
             // Close before reopening.
             JtagInterface = JtagInterfaceControl.GetJtagInterface(null);
-            JtagInterface.Open(); ;
+            JtagInterface.Open();
         }
 
         #region interface stubs
