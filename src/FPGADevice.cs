@@ -259,7 +259,7 @@ namespace Intel.GALDETRO.Services.Jtag
         private void WaitForReady()
         {
             int retry = 0;
-            uint ctrlReg = 0;
+            uint statusReg = 0;
             try
             {
                 // Simple Status Polling till JDrive is Busy bit is right 0
@@ -269,16 +269,16 @@ namespace Intel.GALDETRO.Services.Jtag
                     {
                         case MEMORY_TYPE.EXTENDED_MEMORY:
                         case MEMORY_TYPE.IMAGE_OFFSET_MEMORY:
-                            ctrlReg = hif.HTreadUint(this.baseAddress + Jdrive_status);
+                            statusReg = hif.HTreadUint(this.baseAddress + Jdrive_status);
                             break;
                         case MEMORY_TYPE.POST_CODE_MEMORY:
-                            ctrlReg = hif.HIFreadUint(Jdrive_status);
+                            statusReg = hif.HIFreadUint(Jdrive_status);
                             break;
                         default:
                             break;
                     }
                     // Waiting for the strobe to be de-asserted (bit=0)
-                    if ((ctrlReg & 0x1) == 0)
+                    if ((statusReg & 0x1) == 0)
                     {
                         return; // on success
                     }
