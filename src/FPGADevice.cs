@@ -106,7 +106,7 @@ namespace Intel.GALDETRO.Services.Jtag
         {
 
             uint Chunk_Offset_Addr = 0x3F;
-            uint Chunk_Max_Size = 0;
+            uint Chain_Select = 0;
 
             try
             {
@@ -114,19 +114,19 @@ namespace Intel.GALDETRO.Services.Jtag
                 {
                     case 0: // (Chain0) Cable 0 = 0x00100000  (Chain0 = 0x00000000)
                         cable_enable = 0x00100000;
-                        Chunk_Max_Size = 0;
+                        Chain_Select = 0;
                         break;
                     case 1: // (Chain1) Cable 1 = 0x00200000  (Chain1 = 0x01000000)
                         cable_enable = 0x00200000;
-                        Chunk_Max_Size = 0x01000000;
+                        Chain_Select = 0x01000000;
                         break;
                     case 2: // (Chain2) Cable 2 = 0x00400000  (Chain2 = 0x02000000)
                         cable_enable = 0x00400000;
-                        Chunk_Max_Size = 0x02000000;
+                        Chain_Select = 0x02000000;
                         break;
                     case 3: // (Chain3) Cable 3 = 0x00800000  (Chain3 = 0x03000000)
                         cable_enable = 0x00800000;
-                        Chunk_Max_Size = 0x03000000;
+                        Chain_Select = 0x03000000;
                         break;
 
                     default:
@@ -148,8 +148,8 @@ namespace Intel.GALDETRO.Services.Jtag
                 // Bits 20:23 Cable enable
                 dataControll |= cable_enable;
 
-                // Bits 24-25 Chunk selection
-                dataControll |= Chunk_Max_Size;
+                // Bits 24-25 Chain selection
+                dataControll |= Chain_Select;
             }
             catch (Exception e)
             {
