@@ -38,7 +38,7 @@ namespace Intel.GALDETRO.Services.Jtag
         }
 
         /// <summary>
-        /// Returns null never on success path; numBytesReturned is set by the library to the number
+        /// Never returns null on the success path; numBytesReturned is set by the library to the number
         /// of valid bytes in the result.
         /// </summary>
         public byte[] JtagRead(bool bInstructionTestData, int nuberOfBitsToRead, ref uint numBytesReturned, uint tapControllerState)
